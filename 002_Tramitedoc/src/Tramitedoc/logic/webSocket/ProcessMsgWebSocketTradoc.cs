@@ -128,7 +128,7 @@ namespace Tramitedoc.logic.webSocket
                     log.SetMensajeLog("CARGAR_DOCUMENTO_MASIVO", false);
                     log.SetMensajeLog("msg.message: " + msg.message, false);
                     var cmData = msg.messageCD;
-                    string respGlobalCM = "O";
+                    string respGlobalCM = "0";
                     List<MensajeRespuesta> lstCM = new List<MensajeRespuesta>();
                     firmarDocumentoPrincipal.showProgress();
                     try
@@ -140,7 +140,7 @@ namespace Tramitedoc.logic.webSocket
                             var rutaDocumentoCM = construirRutaDocumento(cD.rutaDoc);
                             log.SetMensajeLog("CARGAR_DOCUMENTO_MASIVO - CMurlDoC: " + urlDocumentoCM + " - CMrutaDoC: " + rutaDocumentoCM, false);
                             retValM = firmarDocumentoPrincipal.cargarDocumentoURL(urlDocumentoCM, rutaDocumentoCM);
-                            if (!retValM.error.Equals("O"))
+                            if (!retValM.error.Equals("0"))
                             {
                                 respGlobalCM = retValM.error;
                             }
@@ -272,14 +272,7 @@ namespace Tramitedoc.logic.webSocket
 
         private string construirRutaDocumento(string rutaDoc)
         {
-            var rutaBase = firmarDocumentoPrincipal.getRutaPrincipal() + firmarDocumentoPrincipal.getTiSeparador();
-            var rutaDocumento = rutaBase + rutaDoc;
-            var baseCompleta = Path.GetFullPath(rutaBase);
-            if (!Path.GetFullPath(rutaDocumento).StartsWith(baseCompleta, StringComparison.OrdinalIgnoreCase))
-            {
-                throw new ArgumentException("Ruta de documento fuera de la ruta principal: " + rutaDoc);
-            }
-            return rutaDocumento;
+            return firmarDocumentoPrincipal.construirRutaDocumento(rutaDoc);
         }
 
         private void callBack(object state)
