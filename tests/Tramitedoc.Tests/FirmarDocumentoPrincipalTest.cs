@@ -67,6 +67,14 @@ namespace Tramitedoc.Tests
         }
 
         [Fact]
+        public void verRutaPrincipal_abreLaCarpetaPrincipal()
+        {
+            firmador.abrirRutaDocsBasico(firmador.getRutaPrincipal());
+
+            Assert.True(abierto(firmador.getRutaPrincipal()));
+        }
+
+        [Fact]
         public void verDocumento_descargaYAbreElDocumento()
         {
             documentoServidor("exp/ver.docx", "del servidor");

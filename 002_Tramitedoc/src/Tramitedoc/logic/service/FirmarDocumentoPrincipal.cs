@@ -17,7 +17,7 @@ namespace Tramitedoc.logic.service
 {
     /// <summary>
     /// Serves the browser's TraDoc requests on the documents of the main folder: open, generate,
-    /// upload, check and sign. Every result is a Message, error "0" on success.
+    /// upload, check and sign. Results are Messages, error "0" on success.
     /// </summary>
     class FirmarDocumentoPrincipal
     {
@@ -102,21 +102,16 @@ namespace Tramitedoc.logic.service
             return rutaDocumento;
         }
 
-        public Message abrirRutaDocsBasico(string ruta)
+        public void abrirRutaDocsBasico(string ruta)
         {
-            Message rpta = new Message();
             try
             {
                 abrirEnExplorer(ruta);
-                rpta.error = "0";
-                rpta.message = "OK";
             }
             catch (Exception e)
             {
                 log.SetMensajeLog("Error al abrir la ruta de documentos. " + e.Message, true);
-                rpta.message = e.Message;
             }
-            return rpta;
         }
 
         /// <summary>
