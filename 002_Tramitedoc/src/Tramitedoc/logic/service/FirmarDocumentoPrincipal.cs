@@ -69,13 +69,20 @@ namespace Tramitedoc.logic.service
             }
         }
 
+        /// <summary>
+        /// Shows the window of the request being served: at Background priority on the UI thread,
+        /// so that it runs after processMessage's queued creation of that window.
+        /// </summary>
         public void showProgress()
         {
-            DispatcherObject barra = progressBar;
-            if (barra != null)
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
             {
-                barra.Dispatcher.Invoke(new Action(((Window)barra).Show));
-            }
+                DispatcherObject barra = progressBar;
+                if (barra != null)
+                {
+                    ((Window)barra).Show();
+                }
+            }));
         }
 
         public void closeProgress()
