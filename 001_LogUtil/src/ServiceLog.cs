@@ -124,21 +124,22 @@ namespace LogUtil
         {
             try
             {
-                // Shared static slot: a later call can replace the bean before a background write
-                // reads it, and Log reuses one bean per instance.
                 logBean = pLogBean;
+                // The write gets its own copy: Log reuses one bean per instance, and a later call
+                // can change it before a background write reads it.
+                LogBean entrada = new LogBean { mensaje = pLogBean.mensaje, codigo = pLogBean.codigo, classNameSource = pLogBean.classNameSource, esError = pLogBean.esError };
                 if (ServiceLog.sePuedeEscribirLog)
                 {
                     if (ServiceLog.useThread)
                     {
                         // A new thread per message; entries from fast consecutive calls may be
                         // written out of order.
-                        ServiceLog.threadPublish = new Thread(WriteMenssageLogInFile);
+                        ServiceLog.threadPublish = new Thread(() => WriteMenssageLogInFile(entrada));
                         ServiceLog.threadPublish.Start();
                     }
                     else
                     {
-                        WriteMenssageLogInFile();
+                        WriteMenssageLogInFile(entrada);
                     }
                 }
                 else
@@ -161,8 +162,12 @@ namespace LogUtil
             }
         }
 
-        public static void WriteMenssageLogInFile()
+        /// <summary>
+        /// Writes pLogBean, or the last bean handed to SetServiceMensajeLog when none is given.
+        /// </summary>
+        public static void WriteMenssageLogInFile(LogBean pLogBean = null)
         {
+            LogBean entrada = pLogBean ?? logBean;
             // Up to 10 attempts with 50 ms pauses, about half a second, to ride out a file briefly
             // locked by another writer; after the tenth failure the entry is dropped silently.
             for (int cont = 1; cont <= 10; cont++)
@@ -175,7 +180,7 @@ namespace LogUtil
                     {
                         string currentTimeLOg = System.DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss ");
                         string tipoLog = "";
-                        if (logBean.esError)
+                        if (entrada.esError)
                         {
                             tipoLog = "ERROR";
                         }
@@ -185,7 +190,7 @@ namespace LogUtil
                         }
                         // Attempt number is logged, so [3] means two earlier tries failed, e.g.
                         // [05-03-2024 10:00:00 ][Source][OK][1][text].
-                        string escribirLog = "[" + currentTimeLOg + "]" + "[" + logBean.classNameSource + "][" + tipoLog + "][" + cont + "][" + logBean.mensaje + "]";
+                        string escribirLog = "[" + currentTimeLOg + "]" + "[" + entrada.classNameSource + "][" + tipoLog + "][" + cont + "][" + entrada.mensaje + "]";
                         stream.WriteLine(escribirLog);
                     }
                     return;

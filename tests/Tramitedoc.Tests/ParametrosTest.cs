@@ -15,6 +15,10 @@ namespace Tramitedoc.Tests
             Assert.Equal("wss://localhost:9443/", param.getUrlws());
             Assert.Equal("http://localhost:9080/", param.getUrlBase());
             Assert.Equal("|tmp|docs", param.getRutaPrincipal());
+
+            Parametros conIgual = new Parametros();
+            Assert.True(conIgual.processParameters(new[] { "tramitedoc:accion=TraDoc?ws=wss://localhost:9443/?urlBase=http://localhost:9080/sgd/;jsessionid=A1B2/?rutaPri=|tmp|docs" }));
+            Assert.Equal("http://localhost:9080/sgd/;jsessionid=A1B2/", conIgual.getUrlBase());
         }
 
         [Fact]

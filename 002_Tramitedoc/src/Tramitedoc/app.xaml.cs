@@ -18,7 +18,7 @@ namespace Tramitedoc
         {
             Parametros param = new Parametros();
             // Nothing opens unless the arguments parse; with no window shown, the application then
-            // stays running with no UI.
+            // shuts down.
             if (param.processParameters(e.Args))
             {
                 // A null, empty or whitespace-only action is ignored, so no window opens.
@@ -33,9 +33,19 @@ namespace Tramitedoc
                     {
                         showFormVerifConf(param);
                     }
-
-
+                    else
+                    {
+                        Application.Current.Shutdown();
+                    }
                 }
+                else
+                {
+                    Application.Current.Shutdown();
+                }
+            }
+            else
+            {
+                Application.Current.Shutdown();
             }
         }
 

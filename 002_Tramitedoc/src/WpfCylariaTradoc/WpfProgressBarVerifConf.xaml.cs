@@ -4,6 +4,7 @@ using LogUtil;
 using Tramitedoc.logic.webSocket;
 using Tramitedoc.logic.service;
 using System;
+using System.Linq;
 using Tramitedoc.logic.util;
 
 namespace WpfCylariaTradoc
@@ -31,6 +32,12 @@ namespace WpfCylariaTradoc
         private void BwRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             Hide();
+            // A failed gathering leaves dataPC unset; each of the report's eight checks then shows
+            // as failed.
+            if (e.Error != null)
+            {
+                dataPC = Enumerable.Repeat("error", 8).ToArray();
+            }
             new WpfVerificaConfig(param.getBrowser(), dataPC).ShowDialog();
             Application.Current.Shutdown();
         }

@@ -27,10 +27,11 @@ namespace Tramitedoc.logic.util
 
                     foreach (String path in iTextoAccion.Split('?'))
                     {
-                        string[] paths = path.Split('=');
+                        // Split at the first '=' only, so a value may itself contain '='.
+                        string[] paths = path.Split(new char[] { '=' }, 2);
 
-                        // A pair without '=' is skipped. A value containing '=' or a repeated key
-                        // makes Add throw a duplicate-key error.
+                        // A pair without '=' is skipped. A repeated key makes Add throw a
+                        // duplicate-key error.
                         for (int i = 0; i < paths.Length - 1; i++)
                         {
                             datos.Add(paths[0], paths[1]);

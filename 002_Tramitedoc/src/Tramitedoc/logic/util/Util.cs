@@ -14,6 +14,9 @@ namespace Tramitedoc.logic.util
     {
         private static Util instancia = null;
         private Log log = new Log(MethodBase.GetCurrentMethod().DeclaringType.ToString());
+        // One generator for every call: a new Random per call is seeded from the clock, so calls
+        // in quick succession would return the same number.
+        private readonly Random random = new Random();
 
 
         private Util()
@@ -79,7 +82,7 @@ namespace Tramitedoc.logic.util
             try
             {
                 double power = Math.Pow(10, length);
-                rpta = ((int) (new Random().NextDouble() * power)).ToString();
+                rpta = ((int) (random.NextDouble() * power)).ToString();
             }
             catch (Exception e)
             {

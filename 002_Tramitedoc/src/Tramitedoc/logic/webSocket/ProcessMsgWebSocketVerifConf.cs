@@ -23,13 +23,14 @@ namespace Tramitedoc.logic.webSocket
         public  LogUtil.Log log = new LogUtil.Log(MethodBase.GetCurrentMethod().DeclaringType.ToString());
 
         private static ProcessMsgWebSocketVerifConf instancia = null;
-        private Boolean isDestroyApp = false;
+        private volatile Boolean isDestroyApp = false;
 
         private Boolean isDestroyForTimer = false;
+        private Timer timerVerifConf;
 
         private ProcessMsgWebSocketVerifConf(Tramitedoc.logic.util.Parametros param)
         {
-            new Timer(callBack, null, 600000L, -1L);
+            timerVerifConf = new Timer(callBack, null, 600000L, -1L);
             initWebSocket(new ManageWebSocket(param.getUrlws() + "APPCLIENT").getWebSocket());
         }
 
