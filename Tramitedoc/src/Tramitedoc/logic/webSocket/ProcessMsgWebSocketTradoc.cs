@@ -59,8 +59,8 @@ namespace Tramitedoc.logic.webSocket
             firmarDocumentoPrincipal.setRutaPrincipal(rutaPri.Replace("%7C", firmarDocumentoPrincipal.getTiSeparador()).Replace("|", firmarDocumentoPrincipal.getTiSeparador()));
             firmarDocumentoPrincipal.verificaConfiguracion(firmarDocumentoPrincipal.getRutaPrincipal());
             log.SetMensajeLog(string.Format("Url base : {0} Ruta documentos : {1}", firmarDocumentoPrincipal.getUrlBase(), firmarDocumentoPrincipal.getRutaPrincipal()), false);
-            log.SetMensajeLog("Constant.TIME_VERIFICAR_IS_USER_SESSION_ACTIVA: " + 600000L, false);
-            timerTradoc = new Timer(callBack, null, 600000L, -1L);
+            log.SetMensajeLog("Constant.TIME_VERIFICAR_IS_USER_SESSION_ACTIVA: " + Constant.TIME_VERIFICAR_IS_USER_SESSION_ACTIVA, false);
+            timerTradoc = new Timer(callBack, null, Constant.TIME_VERIFICAR_IS_USER_SESSION_ACTIVA, Timeout.Infinite);
             log.SetMensajeLog("timerTradoc: " + timerTradoc, false);
         }
 
@@ -287,7 +287,7 @@ namespace Tramitedoc.logic.webSocket
             {
                 log.SetMensajeLog("callBack else ", false);
                 ws.Send(prepareToMessage(new Message("BROWSER", "0", "OK", "CSHARP", "TERMINATE_APP", "TERMINATE_APP")));
-                timerTradoc.Change(600000L, -1L);
+                timerTradoc.Change(Constant.TIME_VERIFICAR_IS_USER_SESSION_ACTIVA, Timeout.Infinite);
                 isUserSgdSessionExpired = true;
             }
         }

@@ -30,7 +30,7 @@ namespace Tramitedoc.logic.webSocket
 
         private ProcessMsgWebSocketVerifConf(Tramitedoc.logic.util.Parametros param)
         {
-            timerVerifConf = new Timer(callBack, null, 600000L, -1L);
+            timerVerifConf = new Timer(callBack, null, Constant.TIME_VERIFICAR_IS_USER_SESSION_ACTIVA, Timeout.Infinite);
             initWebSocket(new ManageWebSocket(param.getUrlws() + "APPCLIENT").getWebSocket());
         }
 
