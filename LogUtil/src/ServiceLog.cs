@@ -178,7 +178,7 @@ namespace LogUtil
                     // true opens the file for append, creating it when absent.
                     using (System.IO.StreamWriter stream = new System.IO.StreamWriter(ServiceLog.fileLog, flag))
                     {
-                        string currentTimeLOg = System.DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss ");
+                        string currentTimeLog = System.DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss ");
                         string tipoLog = "";
                         if (entrada.esError)
                         {
@@ -190,7 +190,7 @@ namespace LogUtil
                         }
                         // Attempt number is logged, so [3] means two earlier tries failed, e.g.
                         // [05-03-2024 10:00:00 ][Source][OK][1][text].
-                        string escribirLog = "[" + currentTimeLOg + "]" + "[" + entrada.classNameSource + "][" + tipoLog + "][" + cont + "][" + entrada.mensaje + "]";
+                        string escribirLog = "[" + currentTimeLog + "]" + "[" + entrada.classNameSource + "][" + tipoLog + "][" + cont + "][" + entrada.mensaje + "]";
                         stream.WriteLine(escribirLog);
                     }
                     return;

@@ -24,10 +24,10 @@ namespace Tramitedoc.logic.util
 
             try
             {
-                string reg64 = @"SOFTWARE\FirmaCYLARIA";
-                Microsoft.Win32.RegistryKey regRespuesta = regLocal.OpenSubKey(reg64);
-                string keyLux = (string)regRespuesta.GetValue("exeFirmaCylaria");
-                string respuesta = keyLux != null ? keyLux.Trim() : null;
+                string rutaRegistro = @"SOFTWARE\FirmaCYLARIA";
+                Microsoft.Win32.RegistryKey regRespuesta = regLocal.OpenSubKey(rutaRegistro);
+                string valor = (string)regRespuesta.GetValue("exeFirmaCylaria");
+                string respuesta = valor != null ? valor.Trim() : null;
 
                 regLocal.Close();
                 regRespuesta.Close();
@@ -50,10 +50,10 @@ namespace Tramitedoc.logic.util
 
             try
             {
-                string reg64 = @"SOFTWARE\ReFirma";
-                Microsoft.Win32.RegistryKey regRespuesta = regLocal.OpenSubKey(reg64);
-                string keyLux = (string)regRespuesta.GetValue("InstallPath");
-                string respuesta = keyLux != null ? keyLux.Trim() : null;
+                string rutaRegistro = @"SOFTWARE\ReFirma";
+                Microsoft.Win32.RegistryKey regRespuesta = regLocal.OpenSubKey(rutaRegistro);
+                string valor = (string)regRespuesta.GetValue("InstallPath");
+                string respuesta = valor != null ? valor.Trim() : null;
 
                 regLocal.Close();
                 regRespuesta.Close();
@@ -120,10 +120,10 @@ namespace Tramitedoc.logic.util
 
             try
             {
-                string reg64 = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders";
-                Microsoft.Win32.RegistryKey regRespuesta = regLocal.OpenSubKey(reg64);
-                string keyLux = (string)regRespuesta.GetValue("Personal");
-                string respuesta = keyLux != null ? keyLux.Trim() : null;
+                string rutaRegistro = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders";
+                Microsoft.Win32.RegistryKey regRespuesta = regLocal.OpenSubKey(rutaRegistro);
+                string valor = (string)regRespuesta.GetValue("Personal");
+                string respuesta = valor != null ? valor.Trim() : null;
 
                 regLocal.Close();
                 regRespuesta.Close();
