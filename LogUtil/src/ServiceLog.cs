@@ -174,9 +174,8 @@ namespace LogUtil
             {
                 try
                 {
-                    bool flag = true;
                     // true opens the file for append, creating it when absent.
-                    using (System.IO.StreamWriter stream = new System.IO.StreamWriter(ServiceLog.fileLog, flag))
+                    using (System.IO.StreamWriter stream = new System.IO.StreamWriter(ServiceLog.fileLog, true))
                     {
                         string currentTimeLog = System.DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss ");
                         string tipoLog = "";

@@ -366,7 +366,7 @@ namespace Tramitedoc.logic.service
             {
                 // The URL is unescaped before parsing, so percent-encoded characters are decoded
                 // first.
-                Uri uriAccess = new Uri(Uri.UnescapeDataString(url.ToString()));
+                Uri uriAccess = new Uri(Uri.UnescapeDataString(url));
                 HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create(uriAccess);
                 httpRequest.Headers.Add("Cache-Control", "no-cache");
                 // Caching is disabled by both the header and the policy, so the result reflects

@@ -44,18 +44,15 @@ namespace Tramitedoc.logic.util
                     if (datos.TryGetValue("accion", out iTextoAccion) && iTextoAccion != null && iTextoAccion.Trim().Length > 0
                           && iTextoAccion.Equals("TraDoc"))
                     {
-                        String urlBase = "urlBase";
-                        String rutaPri = "rutaPri";
-                        String ws2 = "ws";
-                        datos.TryGetValue(urlBase, out urlBase);
-                        datos.TryGetValue(rutaPri, out rutaPri);
-                        datos.TryGetValue(ws2, out ws2);
+                        datos.TryGetValue("urlBase", out string urlBase);
+                        datos.TryGetValue("rutaPri", out string rutaPri);
+                        datos.TryGetValue("ws", out string ws);
 
-                        if (ws2 != null && ws2.Trim().Length > 0 && urlBase != null && urlBase.Trim().Length > 0
+                        if (ws != null && ws.Trim().Length > 0 && urlBase != null && urlBase.Trim().Length > 0
                             && rutaPri != null)
                         {
                             this.accion = "TraDoc";
-                            this.urlws = ws2;
+                            this.urlws = ws;
                             this.urlBase = urlBase;
                             this.rutaPrincipal = rutaPri;
                             rpta = true;
@@ -64,16 +61,14 @@ namespace Tramitedoc.logic.util
                     else if (datos.TryGetValue("accion", out iTextoAccion) && iTextoAccion != null && iTextoAccion.Trim().Length > 0
                           && iTextoAccion.Equals("VerifConf"))
                     {
-                        String browser = "browser";
-                        String ws2 = "ws";
-                        datos.TryGetValue(browser, out browser);
-                        datos.TryGetValue(ws2, out ws2);
+                        datos.TryGetValue("browser", out string browser);
+                        datos.TryGetValue("ws", out string ws);
 
-                        if (browser != null && ws2 != null && ws2.Trim().Length > 0)
+                        if (browser != null && ws != null && ws.Trim().Length > 0)
                         {
                             this.accion = "VerifConf";
                             this.browser = browser;
-                            this.urlws = ws2;
+                            this.urlws = ws;
                             rpta = true;
                         }
                     }

@@ -87,7 +87,7 @@ namespace Tramitedoc.logic.util
             catch (Exception e)
             {
                 log.SetMensajeLog("Error al obtener numero aleatorio, se retorno 0.toString(). " + e.Message, true);
-                rpta = new int().ToString();
+                rpta = "0";
             }
 
             return rpta;

@@ -15,18 +15,14 @@ namespace Tramitedoc.logic.webSocket
         public ManageWebSocket(string urlWebSocket)
         {
             log = new Log(MethodBase.GetCurrentMethod().DeclaringType.ToString());
-            EventHandler onOpen = null;
-            EventHandler<ErrorEventArgs> onError = null;
-            EventHandler<CloseEventArgs> onClose = null;
-
             ws = new WebSocket(urlWebSocket);
             // Restricts secure connections to TLS 1.2.
             ws.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
             // Handlers must be attached before Connect, which blocks until the handshake ends;
             // otherwise the open event would be missed.
-            ws.OnOpen += onOpen ?? (onOpen = (sender, e) => log.SetMensajeLog(string.Format("Conexion websocket OK -- {0}", urlWebSocket), false)); //Connection open event. 
-            ws.OnError += onError ?? (onError = (sender, e) => log.SetMensajeLog(string.Format("Error websocket -- {0}", e.Message), false)); //Occurred error event. (e.Message)
-            ws.OnClose += onClose ?? (onClose = (sender, e) => log.SetMensajeLog(string.Format("Conexion cerrada websocket {0}", urlWebSocket), false)); //Connection close event.
+            ws.OnOpen += (sender, e) => log.SetMensajeLog(string.Format("Conexion websocket OK -- {0}", urlWebSocket), false); //Connection open event. 
+            ws.OnError += (sender, e) => log.SetMensajeLog(string.Format("Error websocket -- {0}", e.Message), false); //Occurred error event. (e.Message)
+            ws.OnClose += (sender, e) => log.SetMensajeLog(string.Format("Conexion cerrada websocket {0}", urlWebSocket), false); //Connection close event.
 
             ws.Connect();
         }

@@ -29,7 +29,6 @@ namespace Tramitedoc.logic.webSocket
         private WebSocket ws;
         private Timer timerTradoc;
         private static bool isUserSgdSessionExpired = false;
-        private static Action au;
 
         public ProcessMsgWebSocketTradoc(WebSocket ws, string urlBase, string rutaPri)
         {
@@ -208,12 +207,7 @@ namespace Tramitedoc.logic.webSocket
                     var rParams = new string[4] { "", "", "", "" };
                     if (tipoEF.Equals("4"))
                     {
-                        ef.tipoFirma = "4";
-                        var deMesaPartes = ef.deMesaPartes;
-                        var fonoInstitucion = ef.fonoInstitucion;
-                        var anexo = ef.anexo;
-                        var pagWeb = ef.pagWeb;
-                        rParams = new string[4] { deMesaPartes, fonoInstitucion, anexo, pagWeb };
+                        rParams = new string[4] { ef.deMesaPartes, ef.fonoInstitucion, ef.anexo, ef.pagWeb };
                         retValM = firmarDocumentoPrincipal.ejecutaFirmaBasico(urlDocumentoEF, rutaDocumentoEF, ef.tipoFirma, rParams);
                     }
                     else
@@ -227,8 +221,7 @@ namespace Tramitedoc.logic.webSocket
                     nroOperacion = msg.nrOperacion;
                     log.SetMensajeLog("EJECUTAR_FIRMA_MASIVA", false);
                     var efm = msg.messageFM;
-                    string parametros = message;
-                    retValM = firmarDocumentoPrincipal.ejecutaFirmaMasiva(efm, parametros, nroOperacion);
+                    retValM = firmarDocumentoPrincipal.ejecutaFirmaMasiva(efm, message, nroOperacion);
                     string jsonFM = prepareToMessage(new Message("BROWSER", retValM.error, retValM.message, "CSHARP", "EJECUTAR_FIRMA_MASIVA", nroOperacion));
                     log.SetMensajeLog("EjecutaFirmaMasiva - jsonFM: " + jsonFM, false);
                     ws.Send(jsonFM);

@@ -28,13 +28,13 @@ namespace Tramitedoc.logic.webSocket
         private Boolean isDestroyForTimer = false;
         private Timer timerVerifConf;
 
-        private ProcessMsgWebSocketVerifConf(Tramitedoc.logic.util.Parametros param)
+        private ProcessMsgWebSocketVerifConf(Parametros param)
         {
             timerVerifConf = new Timer(callBack, null, Constant.TIME_VERIFICAR_IS_USER_SESSION_ACTIVA, Timeout.Infinite);
             initWebSocket(new ManageWebSocket(param.getUrlws() + "APPCLIENT").getWebSocket());
         }
 
-        public static ProcessMsgWebSocketVerifConf getInstance(Tramitedoc.logic.util.Parametros param)
+        public static ProcessMsgWebSocketVerifConf getInstance(Parametros param)
         {
             if (instancia == null)
             {
